@@ -29,8 +29,8 @@ public class UIManager : MonoBehaviour
 
     public string lastturn;
 
-    private string urlAPI = "https://apps.studio.example/account/api.php";
-    private string urlAPIGame = "https://dev.studio.example/leaders/api.php";
+    public string urlAPI = "https://apps.studio.example/account/api.php";
+    public string urlAPIGame = "https://dev.studio.example/leaders/api.php";
 
     private string urlAmazon = "https://studio.example/leaders/shop/?lang=de";
 

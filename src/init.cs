@@ -154,7 +154,7 @@ public class init : MonoBehaviour {
             }
             GameObject.Find("Viewport").GetComponent<Canvas>().scaleFactor = scale;  
             // The bars are split evenly between the two sides; for example 1920x1080 gives scale
-            // 1.35, a 1080x1080 layout and 420 pixels left and right.
+            // 1.35, a 1728x1080 layout and 96 pixels left and right.
             WebViewInsetsLeft = (int)((Screen.width - 1280f*scale) / 2f);
             WebViewInsetsRight = (int)((Screen.width - 1280f*scale) / 2f);
             WebViewInsetsTop = (int)((Screen.height - 800f*scale) / 2f);
