@@ -108,6 +108,7 @@ public class Scene {
     public string Run(string command) {
         string[] words = command.Split(' ', 3);
         UniWebView view = objects["WebView"].GetComponent<UniWebView>();
+        MethodInfo button = typeof(UIManager).GetMethod(words[0]);
         if (words[0] == "type") {
             GameObject.Find(words[1]).GetComponent<InputField>().text = words.Length > 2 ? words[2] : "";
         } else if (words[0] == "screen") {
@@ -117,8 +118,8 @@ public class Scene {
             view.ReceiveMessage(words[1]);
         } else if (words[0] == "close") {
             view.Close();
-        } else if (typeof(UIManager).GetMethod(words[0]) != null) {
-            typeof(UIManager).GetMethod(words[0]).Invoke(ui, null);
+        } else if (button != null) {
+            button.Invoke(ui, null);
         } else {
             return "unknown command: " + command + "\n";
         }
