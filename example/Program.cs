@@ -32,7 +32,7 @@ public class Scene {
 
     readonly Dictionary<string, GameObject> objects = new Dictionary<string, GameObject>();
     readonly MonoBehaviour[] behaviours;
-    readonly WebApplication server;
+    public readonly WebApplication server;
     public readonly UIManager ui;
     public readonly string screen;
 

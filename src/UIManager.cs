@@ -53,8 +53,10 @@ public class UIManager : MonoBehaviour
     public void doStartScreen(){
 		if (PlayerPrefs.GetInt ("boardgame") >= 3) {
 			if (init.email != string.Empty && init.password != string.Empty) {
-				WWW APILogin = new WWW (urlAPI + "?action=login&email=" + WWW.EscapeURL (init.email) + "&password=" + WWW.EscapeURL (init.password)
-                    + "&language=" + init.language + "&screen_x=" + init.screen_x + "&screen_y=" + init.screen_y + "&device=" + init.device.Replace(" ", "%20") + "&os=" + init.os + "&version=" + init.version.Replace(" ", "%20"));
+				WWWForm Form = new WWWForm ();
+				Form.AddField ("password", init.password);
+				WWW APILogin = new WWW (urlAPI + "?action=login&email=" + WWW.EscapeURL (init.email)
+                    + "&language=" + init.language + "&screen_x=" + init.screen_x + "&screen_y=" + init.screen_y + "&device=" + init.device.Replace(" ", "%20") + "&os=" + init.os + "&version=" + init.version.Replace(" ", "%20"), Form);
 				StartCoroutine (QuickLoginRequest (APILogin, "start"));
 			} else {
 				// Login
@@ -132,6 +134,22 @@ public class UIManager : MonoBehaviour
 			}
 		} else {
 			Debug.Log ("Request Error:" + APILogin.error);
+			// Without an answer the login is shown, as after a refused one.
+			if (from == "start") {
+				Deactivate (_Start);
+			}
+			if (from == "boardgame") {
+				Animator BoardgameAnimation = _Boardgame.GetComponent<Animator>();
+				BoardgameAnimation.SetTrigger("BoardgameFadeOut");
+			}
+			Activate (_Login);
+			Activate (_CombinedHeader);
+			Animator BackgroundAnimation = GameObject.Find ("_Background").GetComponent<Animator> ();
+			BackgroundAnimation.SetTrigger ("BGHigh");
+			Animator LoginAnimation = _Login.GetComponent<Animator> ();
+			LoginAnimation.SetTrigger ("LoginFadeIn");
+			Animator HeaderAnimation = GameObject.Find ("_CombinedHeader").GetComponent<Animator> ();
+			HeaderAnimation.SetTrigger ("CombinedHeaderFadeIn");
 		}
     }
 
@@ -143,8 +161,10 @@ public class UIManager : MonoBehaviour
 		PlayerPrefs.SetInt ("boardgame", boardgame);
 		// doStartLogin
 		if (init.email != string.Empty && init.password != string.Empty) {
-			WWW APILogin = new WWW (urlAPI + "?action=login&email=" + WWW.EscapeURL (init.email) + "&password=" + WWW.EscapeURL (init.password)
-                + "&language=" + init.language + "&screen_x=" + init.screen_x + "&screen_y=" + init.screen_y + "&device=" + init.device.Replace(" ", "%20") + "&os=" + init.os + "&version=" + init.version.Replace(" ", "%20"));
+			WWWForm Form = new WWWForm ();
+			Form.AddField ("password", init.password);
+			WWW APILogin = new WWW (urlAPI + "?action=login&email=" + WWW.EscapeURL (init.email)
+                + "&language=" + init.language + "&screen_x=" + init.screen_x + "&screen_y=" + init.screen_y + "&device=" + init.device.Replace(" ", "%20") + "&os=" + init.os + "&version=" + init.version.Replace(" ", "%20"), Form);
 			StartCoroutine (QuickLoginRequest (APILogin, "boardgame"));
 		} else {
 			Activate (_Login);
@@ -192,8 +212,10 @@ public class UIManager : MonoBehaviour
 			Animator LoginStatusAnimation = GameObject.Find ("_Login").transform.FindChild ("Status").GetComponent<Animator> ();
 			LoginStatusAnimation.SetTrigger ("LoginStatusFadeIn");
 		} else {
-			WWW APILogin = new WWW (urlAPI + "?action=login&email=" + WWW.EscapeURL (init.email) + "&password=" + WWW.EscapeURL (init.password)
-			               + "&language=" + init.language + "&screen_x=" + init.screen_x + "&screen_y=" + init.screen_y + "&device=" + init.device.Replace(" ", "%20") + "&os=" + init.os + "&version=" + init.version.Replace(" ", "%20"));
+			WWWForm Form = new WWWForm ();
+			Form.AddField ("password", init.password);
+			WWW APILogin = new WWW (urlAPI + "?action=login&email=" + WWW.EscapeURL (init.email)
+			               + "&language=" + init.language + "&screen_x=" + init.screen_x + "&screen_y=" + init.screen_y + "&device=" + init.device.Replace(" ", "%20") + "&os=" + init.os + "&version=" + init.version.Replace(" ", "%20"), Form);
 			StartCoroutine (LoginRequest (APILogin));
 		}
     }
@@ -247,6 +269,8 @@ public class UIManager : MonoBehaviour
 			}
 		} else {
 			Debug.Log ("Request Error:" + APILogin.error);
+			Animator LoginStatusAnimation = GameObject.Find ("_Login").transform.FindChild ("Status").GetComponent<Animator> ();
+			LoginStatusAnimation.SetTrigger ("LoginStatusFadeIn");
 		}
     }
     private IEnumerator GetGame(WWW APIGetGame)
@@ -418,8 +442,10 @@ public class UIManager : MonoBehaviour
 			Animator RegisterStatusAnimation = GameObject.Find ("_Register").transform.FindChild ("Status").GetComponent<Animator> ();
 			RegisterStatusAnimation.SetTrigger ("RegisterStatusFadeIn");
 		} else {
-			WWW APIRegister = new WWW (urlAPI + "?action=register&email=" + WWW.EscapeURL (email) + "&password=" + WWW.EscapeURL (password) + "&language=" + init.language
-            + "&device=" + init.device.Replace(" ", "%20") + "&os=" + init.os + "&version=" + init.version.Replace(" ", "%20"));
+			WWWForm Form = new WWWForm ();
+			Form.AddField ("password", password);
+			WWW APIRegister = new WWW (urlAPI + "?action=register&email=" + WWW.EscapeURL (email) + "&language=" + init.language
+            + "&device=" + init.device.Replace(" ", "%20") + "&os=" + init.os + "&version=" + init.version.Replace(" ", "%20"), Form);
 			StartCoroutine (RegisterRequest (APIRegister, email, password));
 		}
     }
@@ -482,8 +508,10 @@ public class UIManager : MonoBehaviour
 
     // Registered
     public void doRegistered(){
-		WWW APIRegisteredLogin = new WWW (urlAPI + "?action=login&email=" + WWW.EscapeURL (init.email) + "&password=" + WWW.EscapeURL (init.password)
-		                                 + "&language=" + init.language + "&screen_x=" + init.screen_x + "&screen_y=" + init.screen_y + "&device=" + init.device.Replace(" ", "%20") + "&os=" + init.os + "&version=" + init.version.Replace(" ", "%20"));
+		WWWForm Form = new WWWForm ();
+		Form.AddField ("password", init.password);
+		WWW APIRegisteredLogin = new WWW (urlAPI + "?action=login&email=" + WWW.EscapeURL (init.email)
+		                                 + "&language=" + init.language + "&screen_x=" + init.screen_x + "&screen_y=" + init.screen_y + "&device=" + init.device.Replace(" ", "%20") + "&os=" + init.os + "&version=" + init.version.Replace(" ", "%20"), Form);
 		StartCoroutine(RegisteredLoginRequest(APIRegisteredLogin));
     }
 	// ---------

@@ -86,9 +86,11 @@ public class init : MonoBehaviour {
         screen_y = "800";
 
         // PLATFORM -> ANDROID
+#if UNITY_ANDROID
         os = "android";
         screen_x = "1280";
         screen_y = "800";
+#endif
 
         // Both credentials are read with the same static key, so changing key stops earlier saved
         // values from being read.

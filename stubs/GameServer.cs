@@ -45,14 +45,15 @@ public class GameServer {
         builder.Logging.ClearProviders();
         builder.WebHost.UseUrls("http://127.0.0.1:0");
         WebApplication app = builder.Build();
-        app.MapGet("/account/api.php", (HttpRequest request) => server.AccountAction(request.Query));
+        // The password comes in a POST's form, the other values in the address.
+        app.MapMethods("/account/api.php", new[] { "GET", "POST" }, (HttpRequest request) => server.AccountAction(request.Query, request.HasFormContentType ? request.Form["password"] : ""));
         app.MapGet("/{game}/api.php", (HttpRequest request) => server.GameAction(request.Query));
         app.StartAsync().Wait();
         return app;
     }
 
-    IResult AccountAction(IQueryCollection query) {
-        string action = query["action"], email = query["email"], password = query["password"];
+    IResult AccountAction(IQueryCollection query, string password) {
+        string action = query["action"], email = query["email"];
         Account account = accounts.GetValueOrDefault(email ?? "");
         if (action == "register" && account == null && !string.IsNullOrEmpty(email) && !string.IsNullOrEmpty(password)) {
             accounts[email] = new Account { password = password };

@@ -185,9 +185,12 @@ namespace UnityEngine {
         public string text;
         public string error;
 
-        public WWW(string url) {
+        public WWW(string url) : this(url, null) { }
+
+        // With a form it is a POST of the form's fields, else a GET.
+        public WWW(string url, WWWForm form) {
             try {
-                HttpResponseMessage response = client.GetAsync(url).Result;
+                HttpResponseMessage response = (form == null ? client.GetAsync(url) : client.PostAsync(url, new FormUrlEncodedContent(form.fields))).Result;
                 text = response.Content.ReadAsStringAsync().Result;
                 if (!response.IsSuccessStatusCode) {
                     error = (int)response.StatusCode + " " + response.ReasonPhrase;
@@ -198,5 +201,11 @@ namespace UnityEngine {
         }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+    }
+
+    public class WWWForm {
+        public readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value)); }
     }
 }

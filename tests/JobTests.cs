@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -120,12 +121,18 @@ public class JobTests : IDisposable {
     }
 
     [Fact]
-    public void BoardgameCountsAndOpensTheShop() {
+    public async Task BoardgameCountsAndOpensTheShop() {
+        Account();
         Launch();
         Run("doAmazon");
         Assert.Contains("OpenURL https://studio.example/leaders/shop/?lang=de", log.ToString());
         Assert.Equal(new[] { "_Background", "_CombinedHeader", "_Login" }, Panels(Run("doBoardgame")));
         Assert.Equal(1, PlayerPrefs.GetInt("boardgame"));
+        // With stored credentials and no answer from the server, the login is shown.
+        Run("type Email ann@example.org", "type Password secret", "doLogin");
+        Launch();
+        await scene.server.StopAsync();
+        Assert.Equal(new[] { "_Background", "_CombinedHeader", "_Login" }, Panels(Run("doBoardgame")));
     }
 
     [Fact]
