@@ -468,9 +468,9 @@ public class UIManager : MonoBehaviour
 				GameObject.Find ("_Registered").transform.FindChild ("Information").GetComponent<Text> ().text = 
 					init.GameLanguage.GetTextValue ("Login.Registered.Information").Replace ("<$>email</$>", "<b>" + email + "</b>");
 				Animator RegisterAnimation = _Register.GetComponent<Animator> ();
-				Animator RegistereddAnimation = _Registered.GetComponent<Animator> ();
+				Animator RegisteredAnimation = _Registered.GetComponent<Animator> ();
 				RegisterAnimation.SetTrigger ("RegisterFadeOut");
-				RegistereddAnimation.SetTrigger ("RegisteredFadeIn");
+				RegisteredAnimation.SetTrigger ("RegisteredFadeIn");
 			} else {
 				Debug.Log ("Register FALSE");
 				Animator RegisterStatusAnimation = GameObject.Find ("_Register").transform.FindChild ("Status").GetComponent<Animator> ();

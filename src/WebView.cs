@@ -43,7 +43,7 @@ public class WebView : MonoBehaviour
         // GET UNIWEBVIEW
         _webView = GetComponent<UniWebView>();
 
-        // SET SCRREN SIZE
+        // SET SCREEN SIZE
         _webView.SetUseWideViewPort(true);
 
         // DISABLE BACK BUTTON ON ANDROID

@@ -104,8 +104,8 @@ public class init : MonoBehaviour {
         // fills in the texts.
         GameLanguage.OnChangeLanguage += OnChangeLanguage;
 
-        LanguageCode languageManager = new LanguageCode();
-        language = languageManager.GetLanguageCode ();
+        LanguageCode languageCode = new LanguageCode();
+        language = languageCode.GetLanguageCode ();
         // Only English and German are supported; any other device language falls back to English.
         if(language == "en" || language == "de") {
             GameLanguage.ChangeLanguage(language);
@@ -174,9 +174,9 @@ public class init : MonoBehaviour {
         inactive.SetActive (false);
         // Only direct children are switched, not deeper descendants.
         for (int i = 0; i < inactive.transform.childCount; i++) { 
-            GameObject childs = inactive.transform.GetChild (i).gameObject; 
-            if (childs != null) { 
-                childs.SetActive (false); 
+            GameObject child = inactive.transform.GetChild (i).gameObject; 
+            if (child != null) { 
+                child.SetActive (false); 
             } 
         }     
     }
@@ -184,9 +184,9 @@ public class init : MonoBehaviour {
     private void Activate(GameObject active) {
         active.SetActive (true);
         for (int i = 0; i < active.transform.childCount; i++) { 
-            GameObject childs = active.transform.GetChild (i).gameObject; 
-            if (childs != null) { 
-                childs.SetActive (true); 
+            GameObject child = active.transform.GetChild (i).gameObject; 
+            if (child != null) { 
+                child.SetActive (true); 
             } 
         }
     }
