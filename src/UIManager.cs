@@ -282,7 +282,7 @@ public class UIManager : MonoBehaviour
 			bool Request = Result ["request"].AsBool;
 			if (Request) {
 				// Activate SelectGame
-				Activate (_LoggedIn.transform.FindChild ("SelectGame").transform.gameObject);
+				Activate (_LoggedIn.transform.FindChild ("SelectGame").gameObject);
 
 				// load values from call
 				gameID = int.Parse(Result ["game_id"].Value);
@@ -295,14 +295,8 @@ public class UIManager : MonoBehaviour
 				string title = init.GameLanguage.GetTextValue("Scenario." + scenarioID + ".Title");
 
 				// Datum anpassen
-				char[] splitchar1 = {
-					' '
-				};
-				string[] datetime = lastturn.Split (splitchar1);
-				char[] splitchar2 = {
-					'-'
-				};
-				string[] date = datetime [0].Split (splitchar2);
+				string[] datetime = lastturn.Split (' ');
+				string[] date = datetime [0].Split ('-');
 
 				string info = init.GameLanguage.GetTextValue ("Login.Loggedin.SavedGameInformation");
 				info = info.Replace ("<$>title</$>", title);
@@ -315,7 +309,7 @@ public class UIManager : MonoBehaviour
 				_LoggedIn.transform.FindChild ("SelectGame").FindChild ("LoadGame").transform.FindChild ("Image").GetComponent<Image> ().sprite = Resources.Load <Sprite>("images/scenario" + scenarioID);
 			} else {
 				// Activate StartGame
-				Activate (_LoggedIn.transform.FindChild ("StartGame").transform.gameObject);
+				Activate (_LoggedIn.transform.FindChild ("StartGame").gameObject);
 			}
 			Deactivate (_Start);
 		} else {

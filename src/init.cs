@@ -130,8 +130,8 @@ public class init : MonoBehaviour {
     void Update() {
         // The layout is designed for 1280x800; these are the ratios of the real screen to it, for
         // example 2560x1600 gives 2.0 on both axes.
-        float scale_x = (float)Screen.width / 1280.0f; 
-        float scale_y = (float)Screen.height / 800.0f;
+        float scale_x = Screen.width / 1280.0f; 
+        float scale_y = Screen.height / 800.0f;
         float scale = 1;
 
         // 1280x752 is the design size less 48 pixels, taken here as a visible navigation bar; the
